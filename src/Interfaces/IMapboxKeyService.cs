@@ -1,0 +1,6 @@
+namespace ZALVETIA.Mapbox.Interfaces;
+
+public interface IMapboxKeyService
+{
+    string ApiKey();
+}

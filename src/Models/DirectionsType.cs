@@ -1,0 +1,9 @@
+namespace ZALVETIA.Mapbox.Models;
+
+public enum DirectionsType
+{
+    Driving,
+    DrivingTraffic,
+    Walking,
+    Cycling
+}

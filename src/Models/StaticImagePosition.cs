@@ -1,0 +1,8 @@
+namespace ZALVETIA.Mapbox.Models;
+
+public enum StaticImagePosition
+{
+    BoundingBox,
+    Center,
+    Auto
+}
