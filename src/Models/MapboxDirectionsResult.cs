@@ -26,10 +26,7 @@ namespace ZALVETIA.Mapbox.Models
         public string GeometryPolyline { get; set; }
         
         public TimeSpan DurationTime => TimeSpan.FromSeconds(Duration);
-        /// <summary>
-        /// The hh format wraps at 24 hours; a 25 hour route shows "01:00:00".
-        /// </summary>
-        public string DurationFormatted => DurationTime.ToString(@"hh\:mm\:ss");
+        public string DurationFormatted => $@"{(int)DurationTime.TotalHours:00}:{DurationTime:mm\:ss}";
         
         /// <summary>
         /// For example, 12500 metres gives 12.5.

@@ -100,6 +100,7 @@ public class MapBoxServiceTests
         Assert.Equal("Ok", result!.Code);
         Assert.Equal(12.5, result.Routes[0].DistanceInKilometers);
         Assert.Equal("_p~iF~ps|U", result.Routes[0].GeometryPolyline);
+        Assert.Equal("25:00:00", result.Routes[0].DurationFormatted);
         Assert.Equal("01:02:05", result.Routes[1].DurationFormatted);
     }
 
