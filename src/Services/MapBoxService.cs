@@ -148,7 +148,7 @@ namespace ZALVETIA.Mapbox.Services
             }
 
             // Unknown enum values throw in ApiValue before any request is sent.
-            var types = parameters.Types?.Select(x => x.ApiValue()).ToList() ?? new List<string>(); ;
+            var types = parameters.Types?.Select(x => x.ApiValue()).ToList() ?? new List<string>();
             if (types.Any())
             {
                 var typesString = string.Join(",", types);
