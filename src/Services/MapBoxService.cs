@@ -399,9 +399,7 @@ namespace ZALVETIA.Mapbox.Services
                     // drawn.
                     if (marker.UseCustomMarkerIcon && !string.IsNullOrEmpty(marker.CustomMarkerIconUrl))
                     {
-                        var customMarkerIconTemp = HttpUtility.UrlEncode(marker.CustomMarkerIconUrl);
-                        
-                        markerIcons += $"url-{customMarkerIconTemp}({marker.Coordinates.Longitude.ToFormattedString()},{marker.Coordinates.Latitude.ToFormattedString()}),";
+                        markerIcons += $"url-{HttpUtility.UrlEncode(marker.CustomMarkerIconUrl)}({marker.Coordinates.Longitude.ToFormattedString()},{marker.Coordinates.Latitude.ToFormattedString()}),";
                         continue;
                     }
                     
