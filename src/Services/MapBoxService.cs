@@ -208,29 +208,29 @@ namespace ZALVETIA.Mapbox.Services
 
             // Add optional parameters
             var types = parameters.Types?.Select(x => x.ApiValue()).ToList() ?? new List<string>();
-                        if (types.Any())
-                        {
-                            var typesString = string.Join(",", types);
-                            endpoint += $"&types={typesString}";
-                        }
-            
-                        var requestMessage = new HttpRequestMessage(HttpMethod.Get, endpoint);
-                        var response = await _httpClient.SendAsync(requestMessage);
-            
-                        if (response.IsSuccessStatusCode)
-                        {
-                            var result = await response.Content.ReadAsStringAsync();
-                            if (string.IsNullOrEmpty(result))
-                            {
-                                return null;
-                            }
-            
-                            var mapboxResult = JsonSerializer.Deserialize<MapboxResult>(result);
-                            return mapboxResult?.Features?.FirstOrDefault();
-                        }
-            
-                        throw new Exception(response.ReasonPhrase ?? "Mapbox response is null");
-                    }
+            if (types.Any())
+            {
+                var typesString = string.Join(",", types);
+                endpoint += $"&types={typesString}";
+            }
+
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, endpoint);
+            var response = await _httpClient.SendAsync(requestMessage);
+
+            if (response.IsSuccessStatusCode)
+            {
+                var result = await response.Content.ReadAsStringAsync();
+                if (string.IsNullOrEmpty(result))
+                {
+                    return null;
+                }
+
+                var mapboxResult = JsonSerializer.Deserialize<MapboxResult>(result);
+                return mapboxResult?.Features?.FirstOrDefault();
+            }
+
+            throw new Exception(response.ReasonPhrase ?? "Mapbox response is null");
+        }
 
         /// <summary>
         /// Coordinates go in the path as "lon,lat;lon,lat" and options follow after "?", so the
